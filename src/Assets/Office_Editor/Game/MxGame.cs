@@ -100,6 +100,7 @@ public class MxGame : MonoBehaviour
         }
         m_scoreAI = 0;
         m_scorePlayer = 0;
+        players.Clear();
         m_sprNum1 = GameObject.Find("Num1").GetComponent<exSprite>();
         m_sprNum1.SetSprite(m_sprNum1.atlas, m_sprNum1.atlas.GetIndexByName("num_" + m_scoreAI));
         m_sprNum2 = GameObject.Find("Num2").GetComponent<exSprite>();
@@ -277,6 +278,14 @@ public class MxGame : MonoBehaviour
         m_scorePlayer = 0;
         m_sprNum1.SetSprite(m_sprNum1.atlas, m_sprNum1.atlas.GetIndexByName("num_" + m_scoreAI));
         m_sprNum2.SetSprite(m_sprNum2.atlas, m_sprNum1.atlas.GetIndexByName("num_" + m_scorePlayer));
+        foreach (ScorePlayerStruct p in players)
+        {
+            p.Score = 0;
+        }
+        if (Mode == GameMode.PlayerVsPlayerX4)
+        {
+            UpdateScoreCounter();
+        }
     }
 
     [RPC]

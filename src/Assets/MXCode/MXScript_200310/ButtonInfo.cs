@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ButtonInfo
+{
+	public static GameObject CurrentButton;
+	public static bool ClickAble = true;
+}

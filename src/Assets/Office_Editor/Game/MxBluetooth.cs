@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MxBluetooth : MonoBehaviour
+{
+    public void StopServer()
+    {
+        Network.Disconnect();
+    }
+}
