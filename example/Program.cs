@@ -197,7 +197,6 @@ public static class Host
 	private static void Build(string p_level)
 	{
 		new GameObject("Main Camera").AddComponent<Camera>().orthographicSize = 3.6f;
-		string[] modes = Enum.GetNames(typeof(MxGame.GameMode));
 		if (p_level == "MainMenu")
 		{
 			MxMainUI ui = new GameObject("MainUI").AddComponent<MxMainUI>();
@@ -218,6 +217,7 @@ public static class Host
 		}
 		else if (p_level == "Select Mode")
 		{
+			string[] modes = Enum.GetNames(typeof(MxGame.GameMode));
 			for (int i = 0; i < modes.Length; i++)
 			{
 				MxButton button = Button(modes[i], 0, 1.5f - i);

@@ -110,13 +110,14 @@ namespace UnityEngine
 
 		internal void Wake()
 		{
-			foreach (Component c in m_components.ToArray())
+			if (!m_active || !s_scene.Contains(this))
 			{
-				if (m_active && s_scene.Contains(this) && !c.m_awoken)
-				{
-					c.m_awoken = true;
-					c.Send("Awake");
-				}
+				return;
+			}
+			foreach (Component c in m_components.Where(c => !c.m_awoken).ToArray())
+			{
+				c.m_awoken = true;
+				c.Send("Awake");
 			}
 		}
 
