@@ -145,8 +145,10 @@ public class GameTests
 	[Fact]
 	public void TwoPlayerGoalScoresThenMaxScoreEndsMatch()
 	{
-		Run("pref MaxScore 2", "click BtnPlay", "click PlayerVsPlayer", "wait 1.6", "goal Goal2");
+		Run("pref MaxScore 2", "click BtnPlay", "click PlayerVsPlayer", "wait 1.6", "touch 960 300", "touch 320 400", "goal Goal2");
 		Assert.Equal("num_1", Sprite("Num2"));
+		Assert.Equal(0.0687f, Find("Player(Clone)").transform.position.z, 3);
+		Assert.Equal(new Vector3(1.20173f, -0.6114149f, 4.753047f), Find("Player(Clone) 2").transform.position);
 		Assert.Equal("goal_player", Sprite("GameResult"));
 		Run("wait 0.8");
 		Assert.Equal(0.005f, Find("GameResult").transform.localScale.x, 4);
@@ -165,11 +167,11 @@ public class GameTests
 	[Fact]
 	public void FourPlayerGoalsGoToStrikerOrEveryOtherPlayer()
 	{
-		Run("pref MaxScore 1", "click BtnPlay", "click PlayerVsPlayerX4", "wait 1.6", "hit Player(Clone) 0", "goal Goal2");
-		Assert.Equal("num_1", Sprite("Num0"));
-		Run("wait 4.2", "goal Goal3");
-		Assert.Equal(new[] { "num_2", "num_1", "num_0", "num_1" }, new[] { Sprite("Num0"), Sprite("Num1"), Sprite("Num2"), Sprite("Num3") });
-		Run("wait 4.2", "hit Player(Clone) 1", "goal Goal1");
+		Run("pref MaxScore 1", "click BtnPlay", "click PlayerVsPlayerX4", "wait 1.6", "hit Player(Clone) 1", "goal Goal1");
+		Assert.Equal("num_1", Sprite("Num1"));
+		Assert.Equal(1, Game.GameState);
+		Run("wait 4.2", "goal Goal1");
+		Assert.Equal(new[] { "num_0", "num_2", "num_1", "num_1" }, new[] { Sprite("Num0"), Sprite("Num1"), Sprite("Num2"), Sprite("Num3") });
 		Assert.Equal(3, Game.GameState);
 		Assert.Equal("win_2", Sprite("TitleWin"));
 	}
@@ -230,7 +232,9 @@ public class GameTests
 	public void BluetoothSendsPauseResumeReplayAndReversesResultOnClient()
 	{
 		Run("pref MaxScore 1", "click BtnPlay", "click PlayerVsPlayer_Bluetooth", "wait 1.6", "click BtnPause", "click BtnResume",
-			"wait 1.6", "goal Goal2", "click BtnReplay");
+			"wait 1.6", "touch 100 360", "goal Goal2");
+		Assert.Equal(0.0687f, Find("PlayerNetwork(Clone) 1").transform.position.z, 3);
+		Run("click BtnReplay");
 		Assert.Equal(new[] { "RPC BeginPos All", "RPC OnPauseRPC Others", "RPC OnResumeRPC Others", "RPC AddPlayGoal All", "RPC OnReplayRPC All", "RPC ReplayGame All" },
 			Array.FindAll(Said(), s => s.StartsWith("RPC")));
 		Assert.Equal(0, Game.ScorePlayer);

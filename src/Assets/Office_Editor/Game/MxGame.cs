@@ -18,6 +18,9 @@ public class MxGame : MonoBehaviour
     private GameObject m_goGoal;
     private GameObject m_goBack;
     private GameObject m_goContainer;
+    private GameObject m_goPlayer;
+    private GameObject m_goPlayer2;
+    private GameObject m_goAI;
 
     public int maxScore = 7;
     public bool isLoadMaxScoreCount = true;
@@ -122,6 +125,8 @@ public class MxGame : MonoBehaviour
                     GameObject player = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 0.06867553f), Quaternion.identity) as GameObject;
                     player.GetComponent<MxPlayerController>().Position = MxPlayerController.PlayerPos.Right;
                     GameObject AI = GameObject.Instantiate(goAI, new Vector3(1.20173f, -0.6114149f, 4.647335f), Quaternion.identity) as GameObject;
+                    m_goPlayer = player;
+                    m_goAI = AI;
                 }
                 break;
             case GameMode.PlayerVsPlayer:
@@ -130,6 +135,8 @@ public class MxGame : MonoBehaviour
                     GameObject player2 = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 4.647335f), Quaternion.identity) as GameObject;
                     player2.name = player2.name + " 2";
                     player2.GetComponent<MxPlayerController>().Position = MxPlayerController.PlayerPos.Left;
+                    m_goPlayer = player1;
+                    m_goPlayer2 = player2;
                 }
                 break;
             case GameMode.PlayerVsPlayerX4:
@@ -160,6 +167,14 @@ public class MxGame : MonoBehaviour
 
                     script.Position = Network.isServer ? MxPlayerController.PlayerPos.BlueTooth1 : MxPlayerController.PlayerPos.BlueTooth2; 
                     player.networkView.RPC("BeginPos", RPCMode.All);
+                    if (Network.isServer)
+                    {
+                        m_goPlayer = player;
+                    }
+                    else
+                    {
+                        m_goPlayer2 = player;
+                    }
                     players.Add(new ScorePlayerStruct(script, 0));
                 }
                 break;
@@ -234,13 +249,16 @@ public class MxGame : MonoBehaviour
     {
         MxAudioManager.PlaySound("inhole");
         m_scoreAI++;
-        goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 0.06867553f);
-        if (goAI)
+        if (m_goPlayer)
         {
-            goAI.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+            m_goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 0.06867553f);
         }
-        else {
-            goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+        if (m_goAI)
+        {
+            m_goAI.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+        }
+        else if (m_goPlayer2) {
+            m_goPlayer2.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
         }
         m_sprNum1.SetSprite(m_sprNum1.atlas, m_sprNum1.atlas.GetIndexByName("num_" + m_scoreAI));
         if (m_scoreAI < maxScore)
@@ -293,13 +311,16 @@ public class MxGame : MonoBehaviour
     {
         MxAudioManager.PlaySound("inhole");
         m_scorePlayer++;
-        goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 0.06867553f);
-        if (goAI)
+        if (m_goPlayer)
         {
-            goAI.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+            m_goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 0.06867553f);
         }
-        else {
-            goPlayer.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+        if (m_goAI)
+        {
+            m_goAI.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
+        }
+        else if (m_goPlayer2) {
+            m_goPlayer2.transform.position = new Vector3(1.20173f, -0.6114149f, 4.753047f);
         }
         m_sprNum2.SetSprite(m_sprNum2.atlas, m_sprNum1.atlas.GetIndexByName("num_" + m_scorePlayer));
         if (m_scorePlayer < maxScore)
@@ -345,12 +366,20 @@ public class MxGame : MonoBehaviour
         m_goGoal.transform.localScale = new Vector3(0.00005f, 0.00005f, 0.00005f);
         exSprite ss = m_goGoal.GetComponent<exSprite>();
         ss.SetSprite(ss.atlas, ss.atlas.GetIndexByName("goal_player"));
-        if (players[IndexGoal].Score > maxScore)
+        int IndexWin = IndexGoal;
+        for (int i = 0; i < players.Count; i++)
+        {
+            if (players[i].Score > players[IndexWin].Score)
+            {
+                IndexWin = i;
+            }
+        }
+        if (players[IndexWin].Score > maxScore)
         {
             MxAudioManager.PlaySound("win");            
             GameOver();
-            TitleWin.SetSprite( TitleWin.atlas,TitleWin.atlas.GetIndexByName(WinTextures[IndexGoal].name));
-            Debug.Log("Player " + IndexGoal + " win!");
+            TitleWin.SetSprite( TitleWin.atlas,TitleWin.atlas.GetIndexByName(WinTextures[IndexWin].name));
+            Debug.Log("Player " + IndexWin + " win!");
         }
         else {
             FadeDisplay();
