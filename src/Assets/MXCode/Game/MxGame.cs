@@ -124,25 +124,22 @@ public class MxGame : MonoBehaviour
                 {
                     GameObject player = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 0.06867553f), Quaternion.identity) as GameObject;
                     player.GetComponent<MxPlayerController>().Position = MxPlayerController.PlayerPos.Right;
-                    GameObject AI = GameObject.Instantiate(goAI, new Vector3(1.20173f, -0.6114149f, 4.647335f), Quaternion.identity) as GameObject;
+                    m_goAI = GameObject.Instantiate(goAI, new Vector3(1.20173f, -0.6114149f, 4.647335f), Quaternion.identity) as GameObject;
                     m_goPlayer = player;
-                    m_goAI = AI;
                 }
                 break;
             case GameMode.PlayerVsPlayer:
                 {
-                    GameObject player1 = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 0.06867553f), Quaternion.identity) as GameObject;
+                    m_goPlayer = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 0.06867553f), Quaternion.identity) as GameObject;
                     GameObject player2 = GameObject.Instantiate(goPlayer, new Vector3(1.20173f, -0.6114149f, 4.647335f), Quaternion.identity) as GameObject;
                     player2.name = player2.name + " 2";
                     player2.GetComponent<MxPlayerController>().Position = MxPlayerController.PlayerPos.Left;
-                    m_goPlayer = player1;
                     m_goPlayer2 = player2;
                 }
                 break;
             case GameMode.PlayerVsPlayerX4:
                 {
-                    int idPlayerPosition = 0;
-                    for (idPlayerPosition = 0; idPlayerPosition <= 3; idPlayerPosition++)
+                    for (int idPlayerPosition = 0; idPlayerPosition <= 3; idPlayerPosition++)
                     {
                         GameObject player = GameObject.Instantiate(goPlayer, Vector3.zero, Quaternion.identity) as GameObject;
                         player.name = player.name + " " + idPlayerPosition;
@@ -158,7 +155,7 @@ public class MxGame : MonoBehaviour
                 {
                     if (Network.isServer)
                     {
-                        GameObject ball = Network.Instantiate(goBallNetwork, Vector3.zero, Quaternion.identity, 0) as GameObject;
+                        Network.Instantiate(goBallNetwork, Vector3.zero, Quaternion.identity, 0);
                     }
                     GameObject player = Network.Instantiate(goPlayerNetwork, Vector3.zero, Quaternion.identity, 0) as GameObject;
                     player.name += " 1";
@@ -362,7 +359,7 @@ public class MxGame : MonoBehaviour
         }
         m_gameState = 1;
         m_goGoal.SetActive(true);
-        m_goGoal.transform.position = ( m_ballRigid.gameObject.GetComponent<MxBall>().PointOfSpawn[IndexGoal].position);
+        m_goGoal.transform.position = m_ballRigid.gameObject.GetComponent<MxBall>().PointOfSpawn[IndexGoal].position;
         m_goGoal.transform.localScale = new Vector3(0.00005f, 0.00005f, 0.00005f);
         exSprite ss = m_goGoal.GetComponent<exSprite>();
         ss.SetSprite(ss.atlas, ss.atlas.GetIndexByName("goal_player"));
