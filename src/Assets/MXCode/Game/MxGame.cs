@@ -452,27 +452,25 @@ public class MxGame : MonoBehaviour
     public void BorderGlow(Vector3 pos)
     {
         if (pos.x < 1.202495f)
-        { 
-            { 
-                if (pos.z > 2.410649f)
+        {
+            if (pos.z > 2.410649f)
+            {
+                if (pos.z > 5.028068f)
                 {
-                    if (pos.z > 5.028068f)
-                    { 
-                        m_LUFade.StartGlow();
-                    }
-                    else
-                    {
-                        m_LTFade.StartGlow();     
-                    }
-                }
-                else if (pos.z < -0.1858287f)
-                {
-                    m_LBFade.StartGlow();
+                    m_LUFade.StartGlow();
                 }
                 else
                 {
-                    m_LLFade .StartGlow();
+                    m_LTFade.StartGlow();
                 }
+            }
+            else if (pos.z < -0.1858287f)
+            {
+                m_LBFade.StartGlow();
+            }
+            else
+            {
+                m_LLFade.StartGlow();
             }
         }
         else
