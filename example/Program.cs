@@ -46,6 +46,8 @@ public static class Host
 		switch (words[0])
 		{
 			case "click":
+				// a button shown by the last frame wakes at the start of the next one, before a finger can reach it
+				Frame();
 				if (Press(target))
 				{
 					Frame();

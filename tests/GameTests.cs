@@ -223,7 +223,7 @@ public class GameTests
 	[Fact]
 	public void MenuStopsBluetoothThenLoadsMainMenu()
 	{
-		Run("click BtnPlay", "click PlayerVsPlayer_Bluetooth", "wait 1.6", "click BtnPause", "click BtnMenu");
+		Run("click BtnPlay", "click PlayerVsPlayer_Bluetooth", "wait 1.6", "key escape", "click BtnMenu");
 		Assert.Equal(new[] { "disconnect", "level MainMenu" }, Said()[^2..]);
 		Assert.False(Network.isServer);
 	}
