@@ -46,8 +46,6 @@ public static class Host
 		switch (words[0])
 		{
 			case "click":
-				// a button shown by the last frame wakes at the start of the next one, before a finger can reach it
-				Frame();
 				if (Press(target))
 				{
 					Frame();
@@ -137,6 +135,8 @@ public static class Host
 		{
 			return false;
 		}
+		// a button shown by the last frame wakes at the start of the next one, before a finger can reach it
+		Frame();
 		m_pressed = p_button;
 		Vector3 p = p_button.transform.position;
 		Finger(new Vector2(p.x * MxUtils.ScreenRatio + Screen.width / 2, p.y * MxUtils.ScreenRatio + Screen.height / 2), TouchPhase.Began);
